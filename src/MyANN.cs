@@ -122,6 +122,7 @@ namespace DFP_LSSVR_UBSP
                 MyMatrix.PrintMatrix(Batch_feature_sub);
                 Batch_feature_temp = MyMatrix.Append_Two_Matrix_Yaxis(Batch_feature_temp, Batch_feature_sub);
             }
+            Batch_feature_temp = MyMatrix.RemoveFirstRow(Batch_feature_temp);
             return Batch_feature_temp;
         }
         public static double[,] Create_Batch_Label(int ClassBatchSize, int No, List<double[,]> List_Label, int[] Rand_Idx_Ci)

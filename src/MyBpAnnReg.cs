@@ -827,7 +827,7 @@ namespace DFP_LSSVR_UBSP
             // The full data file must hold at least Nd_tr + Nd_te samples.
             int TotalSample = Nd_tr + Nd_te;
             MyML.CreateRegTrainTestDataSets(AllDataLoc, Dx, TotalSample, ref Xtr1, ref Ytr1,
-                                            ref Xte1, ref Yte1, ref Xyte_Scale_Check, ref Xyte_Mean);
+                                            ref Xte1, ref Yte1, ref Xyte_Mean, ref Xyte_Scale_Check);
 
 
 
@@ -988,7 +988,7 @@ namespace DFP_LSSVR_UBSP
             // This splits the data and scales it. The mean and scale arrays returned here are
             // needed later to undo the scaling.
             MyML.CreateRegTrainTestDataSets(DataLoc, Dx, Nd, ref Xtr1, ref Ytr1,
-                                            ref Xte1, ref Yte1, ref Xyte_Scale_Check, ref Xyte_Mean);
+                                            ref Xte1, ref Yte1, ref Xyte_Mean, ref Xyte_Scale_Check);
 
 
 

@@ -50,10 +50,11 @@ namespace DFP_LSSVR_UBSP
             
             
 
+            // One order for all folds, so the folds partition the rows.
+            int[] R = MyMatrix.RandPermV2(nRow);
             for (int i = 0; i < FoldNum; i++)
             {
                 List<int> FoldList = MyMatrix.Linspace(0, nRow, FoldNum);
-                int[] R = MyMatrix.RandPermV2(nRow);
                 int SampleLowestIdx = FoldList[i];
                 int SampleUpperIdx = FoldList[i + 1];
 
@@ -172,6 +173,11 @@ namespace DFP_LSSVR_UBSP
             List<int[]> IdxC = new List<int[]>();
             List<double[,]> X_Fold_PerClass = new List<double[,]>();
             List<double[,]> Y_Fold_PerClass = new List<double[,]>();
+            // One order per class for all folds, so the folds partition each class's rows.
+            for (int ci = 0; ci < nCl; ci++)
+            {
+                IdxC.Add(MyMatrix.RandPermV2(NdataC[ci]));
+            }
 
             for (int i = 0; i < Nfold; i++)
             {
@@ -188,9 +194,8 @@ namespace DFP_LSSVR_UBSP
                     // The fold boundaries are computed per class from that class's own sample
                     // count.
                     List<int> FoldList = MyMatrix.Linspace(0, NdataC[ci], Nfold);
-                    int[] R = MyMatrix.RandPermV2(NdataC[ci]);
+                    int[] R = IdxC[ci];
 
-                    IdxC.Add(R);
                     int SampleLowestIdx = FoldList[i];
                     int SampleUpperIdx = FoldList[i + 1];
 
