@@ -587,8 +587,8 @@ namespace DFP_LSSVR_UBSP
             else
                 { TPR = -1000; }
 
-            if ((TN + FN) != 0)
-                { TNR = TN / (TN + FN); }
+            if ((TN + FP) != 0)
+                { TNR = TN / (TN + FP); }
             else
                 { TNR = -1000; }
 
@@ -624,8 +624,8 @@ namespace DFP_LSSVR_UBSP
             else
             { TPR = -1000; }
 
-            if ((TN + FN) != 0)
-            { TNR = TN / (TN + FN); }
+            if ((TN + FP) != 0)
+            { TNR = TN / (TN + FP); }
             else
             { TNR = -1000; }
 
