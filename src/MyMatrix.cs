@@ -551,8 +551,7 @@ namespace DFP_LSSVR_UBSP
         /// </summary>
         public static double Distance2Vector(double[,] A, double[,] B)
         {
-            double[,] Diff = Substract2Matrix(A, B);
-            return Math.Sqrt(DotProduct2Matrix(Diff, Diff));
+            return MyML.EuDist_Matrix(A, B);
         }
 
         public static double ComputeVectorMean(double[] V)
