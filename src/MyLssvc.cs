@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace DFP_LSSVR_UBSP
 {
@@ -15,12 +16,18 @@ namespace DFP_LSSVR_UBSP
             int n1 = X1.GetLength(0);
             int n2 = X2.GetLength(0);
             double[,] K = new double[n1, n2];
+            // Each row of X2 is extracted once, not once for every row of X1.
+            List<double[,]> X2_Rows = new List<double[,]>();
+            for (int j = 0; j < n2; j++)
+            {
+                X2_Rows.Add(MyMatrix.ExtractMatrixRow(X2, j));
+            }
             for (int i = 0; i < n1; i++)
             {
                 double[,] X1_Row = MyMatrix.ExtractMatrixRow(X1, i);
                 for (int j = 0; j < n2; j++)
                 {
-                    K[i, j] = MyML.RBF_Kernel(X1_Row, MyMatrix.ExtractMatrixRow(X2, j), Sigma);
+                    K[i, j] = MyML.RBF_Kernel(X1_Row, X2_Rows[j], Sigma);
                 }
             }
             return K;
