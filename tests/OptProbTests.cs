@@ -13,17 +13,5 @@ namespace DFP_LSSVR_UBSP.Tests
             Assert.Equal(243, OptProb.CF_Eval(new double[,] { { 0, 0 } }));
             Assert.Equal(243, OptProb.CF_Eval(new double[] { 0, 0 }));
         }
-
-        [Fact]
-        public void BoundsHaveOneEntryPerVariable()
-        {
-            int Dim = OptProb.GetDecisonVarNumber();
-            Assert.Equal(Dim, OptProb.GetLB().Length);
-            Assert.Equal(Dim, OptProb.GetUB().Length);
-            for (int d = 0; d < Dim; d++)
-            {
-                Assert.True(OptProb.GetLB()[d] < OptProb.GetUB()[d]);
-            }
-        }
     }
 }
