@@ -221,22 +221,27 @@ namespace DFP_LSSVR_UBSP
 
         /// <summary>
         /// The input matrix is overwritten with its exponentials, so callers must not reuse it
-        /// afterwards. Column 0 is normalised to sum to 1: inputs [0, ln 3] give [0.25, 0.75].
+        /// afterwards. Each column is one sample and is normalised to sum to 1: inputs [0, ln 3]
+        /// give [0.25, 0.75].
         /// </summary>
         public static double[,] SoftMaxLayer(double[,] Y_O_Lin)
         {
             int D1 = Y_O_Lin.GetLength(0);
+            int D2 = Y_O_Lin.GetLength(1);
+            double[,] Y_O_softmax = new double[D1, D2];
 
-            for (int i = 0; i < D1; i++)
+            for (int k = 0; k < D2; k++)
             {
-                Y_O_Lin[i, 0]= Math.Exp(Y_O_Lin[i, 0]);
-            }
+                for (int i = 0; i < D1; i++)
+                {
+                    Y_O_Lin[i, k]= Math.Exp(Y_O_Lin[i, k]);
+                }
 
-            double sum_Y = MyMatrix.SumMatrixElement(Y_O_Lin);
-            double[,] Y_O_softmax = new double[D1, 1];
-            for (int i = 0; i < D1; i++)
-            {
-                Y_O_softmax[i, 0] = Y_O_Lin[i, 0] / sum_Y;
+                double sum_Y = MyMatrix.SumMatrixElement(MyMatrix.ExtractMatrixColumn(Y_O_Lin, k));
+                for (int i = 0; i < D1; i++)
+                {
+                    Y_O_softmax[i, k] = Y_O_Lin[i, k] / sum_Y;
+                }
             }
             return Y_O_softmax;
         }

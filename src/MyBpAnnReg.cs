@@ -41,8 +41,9 @@ namespace DFP_LSSVR_UBSP
 
             //Goal: Train BPANN-R
             List<double[,]> ANN_Par_List = TrainANR_MiniBatch(Xtr, Ttr, M, BS, MaxEp, Lr);
-            double[,] W = ANN_Par_List[0];
-            double[,] G = ANN_Par_List[1];
+            // The trainer returns G (input weights) first and W (output weights) second.
+            double[,] W = ANN_Par_List[1];
+            double[,] G = ANN_Par_List[0];
             Console.WriteLine("W");
             MyMatrix.PrintMatrix(W);
 
@@ -67,7 +68,7 @@ namespace DFP_LSSVR_UBSP
                 Ttr[i, 0] = stdT * Ttr[i, 0] + meanT;
             }
             double RMSEtr = MyML.ComputeRmse(Yp_tr, Ttr);
-            double MAPEtr = MyML.ComputeMape(Yp_tr, Ttr);
+            double MAPEtr = MyML.ComputeMape(Ttr, Yp_tr);
             double R2tr = MyML.ComputeRSquare(Yp_tr, Ttr);
             Console.WriteLine("RMSEtr = {0}. MAPEtr = {1}. R2tr = {2}", RMSEtr, MAPEtr, R2tr);
 
@@ -82,7 +83,7 @@ namespace DFP_LSSVR_UBSP
                 Tte[i, 0] = stdT * Tte[i, 0] + meanT;
             }
             double RMSEte = MyML.ComputeRmse(Yp_Te, Tte);
-            double MAPEte = MyML.ComputeMape(Yp_Te, Tte);
+            double MAPEte = MyML.ComputeMape(Tte, Yp_Te);
             double R2te = MyML.ComputeRSquare(Yp_Te, Tte);
             Console.WriteLine("RMSEte = {0}. MAPEte = {1}. R2te = {2}", RMSEte, MAPEte, R2te);
 
@@ -124,6 +125,9 @@ namespace DFP_LSSVR_UBSP
                 // if the batch count exceeds 32767.
                 for (int r = 0; r < Convert.ToInt16(N / BS); r++)
                 {
+                    // Each batch sums its own gradients, starting from zero.
+                    GradW = MyMatrix.GenerateZerosMatrix(1, M + 1);
+                    GradG = MyMatrix.GenerateZerosMatrix(M + 1, D + 1);
                     //Rand subset samples for current batch
                     int[] RandSubsetIdx = MyMatrix.RandPerm(N, RandGen);
                     double[,] CurXBatch = CreateBatch_X_Reg(X, RandSubsetIdx, BS);
@@ -309,6 +313,9 @@ namespace DFP_LSSVR_UBSP
                 for (int r = 0; r < Convert.ToInt16(N / BS); r++)
                 {
                     Console.WriteLine("r = {0}.", r);
+                    // Each batch sums its own gradients, starting from zero.
+                    GradW = MyMatrix.GenerateZerosMatrix(1, M + 1);
+                    GradG = MyMatrix.GenerateZerosMatrix(M + 1, D + 1);
                     //Rand subset samples for current batch
                     int[] RandSubsetIdx = MyMatrix.RandPerm(N, RandGen);
                     double[,] CurXBatch = CreateBatch_X_Reg(X, RandSubsetIdx, BS);
@@ -421,7 +428,7 @@ namespace DFP_LSSVR_UBSP
             }
 
         
-            double Mape = MyML.ComputeMape(Output, T);
+            double Mape = MyML.ComputeMape(T, Output);
             double R2 = MyML.ComputeRSquare(Output, T);
 
 
@@ -489,6 +496,8 @@ namespace DFP_LSSVR_UBSP
                 for (int r = 0; r < Convert.ToInt16(N / BS); r++)
                 {
 
+                    // Each batch sums its own gradient, starting from zero.
+                    Grad = MyMatrix.GenerateZerosMatrix(1, D);
                     //Create random subset sample with size of BS
                     int[] RandSubsetIdx = MyMatrix.RandPerm(N, RandGen);
                     double[,] CurXBatch = CreateBatch_X_Reg(X, RandSubsetIdx, BS);
@@ -558,7 +567,7 @@ namespace DFP_LSSVR_UBSP
 
             //Goal: Compute MAPE and determination coefficient
             double MAPE = MyML.ComputeMape(T, Output);
-            double R2 = MyML.ComputeRSquare(T, Output);
+            double R2 = MyML.ComputeRSquare(Output, T);
 
             Console.WriteLine("MAPE = {0}", MAPE);
             Console.WriteLine("R2 = {0}", R2);
@@ -919,12 +928,12 @@ namespace DFP_LSSVR_UBSP
 
             double RMSEtr = MyML.ComputeRmse(Yt1, Output_Train_Original_BestModel);
             double MAPEtr = MyML.ComputeMape(Yt1, Output_Train_Original_BestModel);
-            double R2tr = MyML.ComputeRSquare(Yt1, Output_Train_Original_BestModel);
+            double R2tr = MyML.ComputeRSquare(Output_Train_Original_BestModel, Yt1);
 
 
             double RMSEte = MyML.ComputeRmse(Yte, Output_Test_Original);
             double MAPEte = MyML.ComputeMape(Yte, Output_Test_Original);
-            double R2te = MyML.ComputeRSquare(Yte, Output_Test_Original);
+            double R2te = MyML.ComputeRSquare(Output_Test_Original, Yte);
 
             // Same row order as in SingleRun_BpAnnReg_RandomData, which the multiple-run code
             // relies on.
@@ -1028,12 +1037,12 @@ namespace DFP_LSSVR_UBSP
 
             double RMSEtr = MyML.ComputeRmse(Ytr1, Output_Train_Original);
             double MAPEtr = MyML.ComputeMape(Ytr1, Output_Train_Original);
-            double R2tr = MyML.ComputeRSquare(Ytr1, Output_Train_Original);
+            double R2tr = MyML.ComputeRSquare(Output_Train_Original, Ytr1);
 
 
             double RMSEte = MyML.ComputeRmse(Yte1, Output_Test_Original);
             double MAPEte = MyML.ComputeMape(Yte1, Output_Test_Original);
-            double R2te = MyML.ComputeRSquare(Yte1, Output_Test_Original);
+            double R2te = MyML.ComputeRSquare(Output_Test_Original, Yte1);
 
 
             // This row order is read by index in Multiple_Run_BpAnnReg_Online.
@@ -1230,7 +1239,7 @@ namespace DFP_LSSVR_UBSP
                             G_OL[0, j] = RandMin + RandGen.NextDouble() * ((RandMax - RandMin) / 100);
 
                         //Store G_OL temp outside,and then use for next loop
-                        Y_Oh_temp_First_Loop = MyMatrix.CopyMatrixValue(Y_Oh_temp);
+                        Y_Oh_temp_First_Loop[0, j] = Y_Oh_temp[0, j];
                     }
 
                     //****************************
@@ -1273,7 +1282,7 @@ namespace DFP_LSSVR_UBSP
                             if (W_HL[j, j1] < RandMin)
                                 W_HL[j, j1] = RandMin + RandGen.NextDouble() * ((RandMax - RandMin) / 100);
 
-                            Y_Ot_temp_First_Loop = MyMatrix.CopyMatrixValue(Y_Ot_temp);
+                            Y_Ot_temp_First_Loop[j, j1] = Y_Ot_temp[j, j1];
 
                         }
 
@@ -1302,7 +1311,7 @@ namespace DFP_LSSVR_UBSP
                 // Training RMSE is measured on all samples after a full pass. This is the value
                 // that drives both model selection and early stopping.
                 double RMSEtr = MyML.ComputeRmse(Ytr, EstimateOutput);
-                double R2_tr = MyML.ComputeRSquare(Ytr, EstimateOutput);
+                double R2_tr = MyML.ComputeRSquare(EstimateOutput, Ytr);
 
 
                 // The best weights are taken only when training RMSE improves, so the returned

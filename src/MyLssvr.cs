@@ -102,7 +102,7 @@ namespace DFP_LSSVR_UBSP
 
             //Evaluation of Training 
             double rmse_Training = MyML.ComputeRmse(Yhat_Training, Ttr);
-            double mape_Training = MyML.ComputeMape(Yhat_Training, Ttr);
+            double mape_Training = MyML.ComputeMape(Ttr, Yhat_Training);
             double mae_Training = MyML.ComputeMAE(Yhat_Training, Ttr);
             double r2_Training = MyML.ComputeRSquare(Yhat_Training, Ttr);
             Console.WriteLine("Training Phase");
@@ -113,7 +113,7 @@ namespace DFP_LSSVR_UBSP
 
             //Evaluation of Testing
             double rmse_Testing = MyML.ComputeRmse(Yhat_Testing, Tte);
-            double mape_Testing = MyML.ComputeMape(Yhat_Testing, Tte);
+            double mape_Testing = MyML.ComputeMape(Tte, Yhat_Testing);
             double mae_Testing = MyML.ComputeMAE(Yhat_Testing, Tte);
             double r2_Testing = MyML.ComputeRSquare(Yhat_Testing, Tte);
             Console.WriteLine("Testing Phase");
@@ -273,7 +273,7 @@ namespace DFP_LSSVR_UBSP
 
                 //Evaluation of Training 
                 double rmse_Training = MyML.ComputeRmse(Yhat_Training, Ttr);
-                double mape_Training = MyML.ComputeMape(Yhat_Training, Ttr);
+                double mape_Training = MyML.ComputeMape(Ttr, Yhat_Training);
                 double mae_Training = MyML.ComputeMAE(Yhat_Training, Ttr);
                 double r2_Training = MyML.ComputeRSquare(Yhat_Training, Ttr);
                 Console.WriteLine("Training Phase");
@@ -284,7 +284,7 @@ namespace DFP_LSSVR_UBSP
 
                 //Evaluation of Testing
                 double rmse_Testing = MyML.ComputeRmse(Yhat_Testing, Tte);
-                double mape_Testing = MyML.ComputeMape(Yhat_Testing, Tte);
+                double mape_Testing = MyML.ComputeMape(Tte, Yhat_Testing);
                 double mae_Testing = MyML.ComputeMAE(Yhat_Testing, Tte);
                 double r2_Testing = MyML.ComputeRSquare(Yhat_Testing, Tte);
                 Console.WriteLine("Testing Phase");
@@ -550,16 +550,15 @@ namespace DFP_LSSVR_UBSP
             MyMatrix.WriteMatrixToCsvFile(matrix_Tr_Out, "D:/DataSet/TrainResult.csv");
             MyMatrix.WriteMatrixToCsvFile(matrix_Te_Out, "D:/DataSet/TestResult.csv");
 
-            // The argument order here is (observed, predicted), while the V2 evaluators pass
-            // (predicted, observed). MAPE and R² are order-sensitive, so their values can differ
-            // between the two.
+            // MAPE takes (observed, predicted) and R² takes (predicted, observed), as in the V2
+            // evaluators, so both measure against the observed values.
             double rmse_Training = MyML.ComputeRmse(Ttr, matrix_YhatFuzzy_Training);
             double mape_Training = MyML.ComputeMape(Ttr, matrix_YhatFuzzy_Training);
-            double r2_Training = MyML.ComputeRSquare(Ttr, matrix_YhatFuzzy_Training);
+            double r2_Training = MyML.ComputeRSquare(matrix_YhatFuzzy_Training, Ttr);
 
             double rmse_Testing = MyML.ComputeRmse(Tte, matrix_YhatFuzzy_Testing);
             double mape_Testing = MyML.ComputeMape(Tte, matrix_YhatFuzzy_Testing);
-            double r2_Testing = MyML.ComputeRSquare(Tte, matrix_YhatFuzzy_Testing);
+            double r2_Testing = MyML.ComputeRSquare(matrix_YhatFuzzy_Testing, Tte);
 
 
             //Save Outcomes
@@ -976,7 +975,7 @@ namespace DFP_LSSVR_UBSP
             double rmse_Test = MyML.ComputeRmse(Yhat_Testing_Ori, Tte_Ori);
             Console.WriteLine("RMSE_Test = {0}", rmse_Test);
 
-            double mape_Test = MyML.ComputeMape(Yhat_Testing_Ori, Tte_Ori);
+            double mape_Test = MyML.ComputeMape(Tte_Ori, Yhat_Testing_Ori);
             Console.WriteLine("MAPE_Test = {0}", mape_Test);
         }
 
@@ -1024,8 +1023,8 @@ namespace DFP_LSSVR_UBSP
             List<double[,]> Xte_Folds = new List<double[,]>();
             List<double[,]> Tte_Folds = new List<double[,]>();
 
-            // The folds are built from matrix_rawData, not from the z-normalised copy, so the
-            // searched Gama and Sigma apply to raw-scale inputs.
+            // The folds are built from matrix_rawData, which CrossFoldSeparation_Reg z-scores
+            // itself, so the searched Gama and Sigma apply to z-scored inputs.
             MyML.CrossFoldSeparation_Reg(ref Xtr_Folds, ref Ttr_Folds, ref Xte_Folds, ref Tte_Folds, matrix_rawData, numCrossValidFold);
 
             // Initialize Particle Swarms

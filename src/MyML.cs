@@ -708,7 +708,7 @@ namespace DFP_LSSVR_UBSP
         {
             double RmseTe = MyML.ComputeRmse(Yte, Ytep);
             double MapeTe = MyML.ComputeMape(Yte, Ytep);
-            double R2Te = MyML.ComputeRSquare(Yte, Ytep);
+            double R2Te = MyML.ComputeRSquare(Ytep, Yte);
             Console.WriteLine("RMSEte = " + RmseTe.ToString());
             Console.WriteLine("MAPEte = " + MapeTe.ToString());
             Console.WriteLine("R2te = " + R2Te.ToString());
@@ -717,7 +717,7 @@ namespace DFP_LSSVR_UBSP
         {
             double RmseTr = MyML.ComputeRmse(Ytr, Ytrp);
             double MapeTr = MyML.ComputeMape(Ytr, Ytrp);
-            double R2Tr = MyML.ComputeRSquare(Ytr, Ytrp);
+            double R2Tr = MyML.ComputeRSquare(Ytrp, Ytr);
 
             Console.WriteLine("RMSEtr = " + RmseTr.ToString());
             Console.WriteLine("MAPEtr = " + MapeTr.ToString());

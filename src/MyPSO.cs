@@ -222,9 +222,8 @@ namespace DFP_LSSVR_UBSP
                 for (int d = 0; d < Dim; d++)
                 {
                     double rnd = rand.NextDouble();
-                    // One random number scales both the personal and the global pull, so the two
-                    // attractions always move together for a given particle and dimension.
-                    Veloc_X[i, d] = alpha * Veloc_X[i, d] + c * rnd * (LocalBest_X[i, d] - Pop_X[i, d]) + c * rnd * (GlobalBest_X[d] - Pop_X[i, d]);
+                    // The personal and the global pull each take their own random number.
+                    Veloc_X[i, d] = alpha * Veloc_X[i, d] + c * rnd * (LocalBest_X[i, d] - Pop_X[i, d]) + c * rand.NextDouble() * (GlobalBest_X[d] - Pop_X[i, d]);
                 }
             }
         }

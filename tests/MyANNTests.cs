@@ -75,6 +75,13 @@ namespace DFP_LSSVR_UBSP.Tests
             double[,] P = MyANN.MultiClassForwardPredict(new double[,] { { 1 }, { -2 } }, W, G);
             Assert.Equal(0.25, P[0, 0], 12);
             Assert.Equal(0.75, P[1, 0], 12);
+            // Each sample column of a mini-batch gets its own softmax.
+            P = MyANN.MultiClassForwardPredict_MiniBatch(new double[,] { { 1, 5 }, { -2, 0 } }, W, G);
+            for (int k = 0; k < 2; k++)
+            {
+                Assert.Equal(0.25, P[0, k], 12);
+                Assert.Equal(0.75, P[1, k], 12);
+            }
 
             Random rand = new Random(1);
             P = MyANN.MultiClassForwardPredict(MyMatrix.GenerateRandMatrix(3, 1, rand),

@@ -103,6 +103,18 @@ namespace DFP_LSSVR_UBSP.Tests
             }
         }
 
+        /// <summary>
+        /// MAPE and R² of the predictions Yp are measured against the targets Y.
+        /// </summary>
+        static void MeasuredAgainstTheTargets(double[] Y, double[] Yp, double Mape, double R2)
+        {
+            double Mean = Y.Average();
+            double SSres = Y.Select((y, i) => (y - Yp[i]) * (y - Yp[i])).Sum();
+            double SStot = Y.Sum(y => (y - Mean) * (y - Mean));
+            Assert.Equal(1 - SSres / SStot, R2, 9);
+            Assert.Equal(100 * Y.Select((y, i) => Math.Abs((y - Yp[i]) / y)).Average(), Mape, 9);
+        }
+
         [Fact]
         public void NoNameListsTheRoutines()
         {
@@ -126,8 +138,10 @@ namespace DFP_LSSVR_UBSP.Tests
             Assert.Equal(4, Testing.GetLength(0));
             AllAreFileTargets(Column(Testing, 4));
             AllAreFileTargets(Column(Csv(Saved + "Tte.csv"), 0));
+            double[,] Result = Csv(Saved + "Model_Result_Mat.csv");
             // Training RMSE in the target's units, against noise of standard deviation 1.
-            Assert.InRange(Csv(Saved + "Model_Result_Mat.csv")[0, 0], 0, 2);
+            Assert.InRange(Result[0, 0], 0, 2);
+            MeasuredAgainstTheTargets(Column(Testing, 4), Column(Testing, 5), Result[5, 0], Result[7, 0]);
         }
 
         [Fact]
@@ -194,7 +208,10 @@ namespace DFP_LSSVR_UBSP.Tests
             Run("MultipleRun_ModelEva", Pv, "3", "40", "4", "92.612", "4.354", "0.1");
             Assert.InRange(Csv("D:/DataSet/Lssvr_Multiple_Run/ModelResultMeanTraining.csv")[0, 0], 0, 2);
             Assert.Equal(3, Csv("D:/DataSet/Lssvr_Multiple_Run/StdTesting.csv").GetLength(0));
-            AllAreFileTargets(Column(Csv("D:/DataSet/TestResult.csv"), 0));
+            double[,] TestResult = Csv("D:/DataSet/TestResult.csv");
+            AllAreFileTargets(Column(TestResult, 0));
+            double[,] Perf = Csv("D:/DataSet/ModelPerformance_SingleRun.csv");
+            MeasuredAgainstTheTargets(Column(TestResult, 0), Column(TestResult, 1), Perf[4, 0], Perf[5, 0]);
         }
 
         [Fact]
@@ -222,7 +239,7 @@ namespace DFP_LSSVR_UBSP.Tests
             MyMatrix.WriteMatrixToCsvFile(Train, "Train.csv");
             MyMatrix.WriteMatrixToCsvFile(Test, "Test.csv");
 
-            Run("SingleRun_BpAnnReg_FixedData", Pv, "Train.csv", "Test.csv", "4", "36", "4", "100", "5", "0.01", "0.0001", "1");
+            string Output = Run("SingleRun_BpAnnReg_FixedData", Pv, "Train.csv", "Test.csv", "4", "36", "4", "100", "5", "0.01", "0.0001", "1");
             string Saved = "D:/BpAnnReg/SingleRun/ModelResult/";
             double[,] Ytr = Csv(Saved + "YtrYtrpMatrix.csv");
             double[,] Yte = Csv(Saved + "YteYtepMatrix.csv");
@@ -235,6 +252,11 @@ namespace DFP_LSSVR_UBSP.Tests
                 Assert.Equal(Raw[36 + i, 4], Yte[i, 0], 9);
             }
             Assert.Equal(100, Csv(Saved + "Track_Rmse_Tr_Best.csv").GetLength(0));
+            double[,] Perf = Csv(Saved + "ModelPerformance.csv");
+            MeasuredAgainstTheTargets(Column(Ytr, 0), Column(Ytr, 1), Perf[1, 0], Perf[2, 0]);
+            MeasuredAgainstTheTargets(Column(Yte, 0), Column(Yte, 1), Perf[4, 0], Perf[5, 0]);
+            Assert.Equal(Perf[2, 0], Printed(Output, "R2tr ="), 9);
+            Assert.Equal(Perf[5, 0], Printed(Output, "R2te ="), 9);
         }
 
         [Fact]
