@@ -683,28 +683,28 @@ namespace DFP_LSSVR_UBSP
             // not the tolerance.
             int numIteration = 10;
 
-            Random rd_7 = new Random();
-            double[,] Dst_Guess_X = MyMatrix.GenerateRandMatrix(numSamples + 1, 1, rd_7);
+            Random rand = new Random();
+            double[,] Dst_Guess_X = MyMatrix.GenerateRandMatrix(numSamples + 1, 1, rand);
 
             // The solver starts from a new unseeded Random, so the start point, and with only 10
             // iterations possibly the result, can differ between runs on the same data.
             double[,] matrix_tempy_comp = MyLssvc.ConjugateGradientLinearSystem(CG_Matrix_A, CG_Matrix_B, Dst_Guess_X, Epsilon, numIteration);
 
             //Step 6. Assign values for (Alpha & Beta)
-            double temp_0001 = matrix_tempy_comp[0, 0];
+            double Beta = matrix_tempy_comp[0, 0];
 
-            double[,] temp_0003 = new double[numSamples, 1];
+            double[,] Alpha = new double[numSamples, 1];
             for (int i = 0; i < numSamples; i++)
             {
-                temp_0003[i, 0] = matrix_tempy_comp[i + 1, 0];
+                Alpha[i, 0] = matrix_tempy_comp[i + 1, 0];
             }
 
 
             //Step 7 Construct LSSVR Model
             LssvrModelStruct LSSVR_Model = new LssvrModelStruct();
 
-            LSSVR_Model.Beta = temp_0001;
-            LSSVR_Model.Alpha = MyMatrix.CopyMatrixValue(temp_0003);
+            LSSVR_Model.Beta = Beta;
+            LSSVR_Model.Alpha = MyMatrix.CopyMatrixValue(Alpha);
             LSSVR_Model.Gama = Gama;
             LSSVR_Model.Sigma = Sigma;
             LSSVR_Model.Xtr_m = MyMatrix.CopyMatrixValue(Xtr);
@@ -790,35 +790,35 @@ namespace DFP_LSSVR_UBSP
             double Epsilon = 1e-30;
             int numIteration = 10;
 
-            Random rd_7 = new Random();
-            double[,] Dst_Guess_X = MyMatrix.GenerateRandMatrix(numSamples + 1, 1, rd_7);
+            Random rand = new Random();
+            double[,] Dst_Guess_X = MyMatrix.GenerateRandMatrix(numSamples + 1, 1, rand);
 
             // The start point comes from an unseeded Random, and the solve is capped at 10
             // iterations, so Alpha and Beta can vary slightly between calls on the same data.
             double[,] matrix_tempy_comp = MyLssvc.ConjugateGradientLinearSystem(CG_Matrix_A, CG_Matrix_B, Dst_Guess_X, Epsilon, numIteration);
 
             //Step 6. Assign values for (Alpha & Beta)
-            double temp_0001 = matrix_tempy_comp[0, 0];
+            double Beta = matrix_tempy_comp[0, 0];
 
-            double[,] temp_0003 = new double[numSamples, 1];
+            double[,] Alpha = new double[numSamples, 1];
             for (int i = 0; i < numSamples; i++)
             {
-                temp_0003[i, 0] = matrix_tempy_comp[i + 1, 0];
+                Alpha[i, 0] = matrix_tempy_comp[i + 1, 0];
             }
 
 
             //Step 7 Construct LSSVR Model
             List<double[,]> LSSVR_Model = new List<double[,]>();
-            LSSVR_Model.Add(temp_0003);
-            double[,] temp_0004 = new double[1, 1];
-            temp_0004[0, 0] = temp_0001;
-            LSSVR_Model.Add(temp_0004);
-            double[,] temp_0005 = new double[1, 1];
-            temp_0005[0, 0] = Gama;
-            LSSVR_Model.Add(temp_0005);
-            double[,] temp_0006 = new double[1, 1];
-            temp_0006[0, 0] = Sigma;
-            LSSVR_Model.Add(temp_0006);
+            LSSVR_Model.Add(Alpha);
+            double[,] Beta_Mat = new double[1, 1];
+            Beta_Mat[0, 0] = Beta;
+            LSSVR_Model.Add(Beta_Mat);
+            double[,] Gama_Mat = new double[1, 1];
+            Gama_Mat[0, 0] = Gama;
+            LSSVR_Model.Add(Gama_Mat);
+            double[,] Sigma_Mat = new double[1, 1];
+            Sigma_Mat[0, 0] = Sigma;
+            LSSVR_Model.Add(Sigma_Mat);
             // Xtr and Ytr are added as references, not copies, so if a caller later changes these
             // arrays, the stored model changes too.
             LSSVR_Model.Add(Xtr);
@@ -1008,7 +1008,7 @@ namespace DFP_LSSVR_UBSP
             double Dst_GlobalBest_F = 0;
 
             //Initialize the random seed
-            Random rd_0001 = new Random();
+            Random rand = new Random();
 
             double w_Max = 1.0;
             double w_Min = 0.1;
@@ -1032,7 +1032,7 @@ namespace DFP_LSSVR_UBSP
 
             double[,] Pop_X = new double[PopSize, 2];
 
-            Pop_X = MyMatrix.GenerateRandMatrixLbUb(Var_Min ,Var_Max, PopSize, 2, rd_0001);
+            Pop_X = MyMatrix.GenerateRandMatrixLbUb(Var_Min ,Var_Max, PopSize, 2, rand);
 
             //Initialize PbestObjFun
             double[] PbestObjFun = new double[PopSize];
@@ -1051,17 +1051,16 @@ namespace DFP_LSSVR_UBSP
 
 
             //3. Identify (X,F) of GlobalBest Based on Pbest; 
-            double[,] Dst_GlobalBest_X_Mat = new double[2, 1];
-            double[,] Dst_GlobalBest_X_Mat_0001 = MyMatrix.ExtractMatrixRow(Pop_X, 0);
-            double[] Dst_GlobalBest_X_0001 = new double[2];
-            Dst_GlobalBest_X_0001 = MyMatrix.CopyArrayValue(MyMatrix.ConvertMatrixToVector(Dst_GlobalBest_X_Mat_0001));
+            double[,] Dst_GlobalBest_X_Mat = MyMatrix.ExtractMatrixRow(Pop_X, 0);
+            double[] Dst_GlobalBest_X_temp = new double[2];
+            Dst_GlobalBest_X_temp = MyMatrix.CopyArrayValue(MyMatrix.ConvertMatrixToVector(Dst_GlobalBest_X_Mat));
             Dst_GlobalBest_F = PbestObjFun[0];
-            MyPSO.IdentifyGlobalBest_X_F(Pop_X, PbestObjFun, ref Dst_GlobalBest_X_0001, ref Dst_GlobalBest_F);
-            Dst_GlobalBest_X = MyMatrix.CopyArrayValue(Dst_GlobalBest_X_0001);
+            MyPSO.IdentifyGlobalBest_X_F(Pop_X, PbestObjFun, ref Dst_GlobalBest_X_temp, ref Dst_GlobalBest_F);
+            Dst_GlobalBest_X = MyMatrix.CopyArrayValue(Dst_GlobalBest_X_temp);
 
             //4. Initialize Velocity of AGENT (Evolving the position of members)
             double[,] Pop_velocity = new double[PopSize, 2];
-            Pop_velocity = MyMatrix.GenerateRandMatrix(PopSize, 2, rd_0001);
+            Pop_velocity = MyMatrix.GenerateRandMatrix(PopSize, 2, rand);
 
             // 5. Set inertial weight for 
             int G = 0;
@@ -1070,7 +1069,7 @@ namespace DFP_LSSVR_UBSP
             w_new = w_Max - (w_Max - w_Min) * G / MaxG;
 
             //6. Update Velocity
-            MyPSO.UpdateParticleVelocity(ref Pop_velocity, Pop_X, Pop_Pbest_X, Dst_GlobalBest_X, 2.05, rd_0001, w_new);
+            MyPSO.UpdateParticleVelocity(ref Pop_velocity, Pop_X, Pop_Pbest_X, Dst_GlobalBest_X, 2.05, rand, w_new);
 
             //Outcome Record
             double[,] matrix_BestRecord = new double[MaxG, 1];
@@ -1095,10 +1094,10 @@ namespace DFP_LSSVR_UBSP
                 w_new = w_Max - (w_Max - w_Min) * G / MaxG;
 
                 //10. Update Velocity
-                MyPSO.UpdateParticleVelocity(ref Pop_velocity, Pop_X, Pop_Pbest_X, Dst_GlobalBest_X, 2.05, rd_0001, w_new);
+                MyPSO.UpdateParticleVelocity(ref Pop_velocity, Pop_X, Pop_Pbest_X, Dst_GlobalBest_X, 2.05, rand, w_new);
 
                 //11. Update Position for Each Particle
-                MyPSO.UpdateParticlePosition(ref Pop_X, Pop_velocity, Var_Min, Var_Max, rd_0001);
+                MyPSO.UpdateParticlePosition(ref Pop_X, Pop_velocity, Var_Min, Var_Max, rand);
 
 
                 int mynum;
