@@ -23,20 +23,20 @@ namespace DFP_LSSVR_UBSP
         public static void SingleModelEvaluationV2()
         {
             string DataLoc = "";
-            double Rmse_Max = 0;
-            double Mape_Max = 0;
+            double Gama = 0;
+            double Sigma = 0;
             int RunCase = 1;
             if (RunCase == 0)
             {
                 DataLoc = "E:/ResearchData/InterfaceYieldStress.csv";
-                Rmse_Max = 101.403;
-                Mape_Max = 2.384;
+                Gama = 101.403;
+                Sigma = 2.384;
             }
             if (RunCase == 1)
             {
                 DataLoc = "E:/ResearchData/PlasticViscosity.csv";
-                Rmse_Max = 92.612;
-                Mape_Max = 4.354;
+                Gama = 92.612;
+                Sigma = 4.354;
             }
 
             //Constructing a new dataset through Z-Score normalization
@@ -82,9 +82,6 @@ namespace DFP_LSSVR_UBSP
             MyML.CreateRegTrainTestDataSetsVer2(DataLoc, DimX, Nd, ref Xtr, ref Ttr, ref Xte, ref Tte, ref vec_mean_OriginalRange, ref vec_std_OriginalRange, TestRate);
 
             // Call function to Train LSSVR model
-            double Gama = Rmse_Max;
-            double Sigma = Mape_Max;
-
            List<double[,]> LSSVR_Model = TrainLssvr_V2(Xtr, Ttr, Gama, Sigma);
 
             //Prediction 
@@ -168,12 +165,12 @@ namespace DFP_LSSVR_UBSP
 
             // Each output row is laid out as the inputs in original units, then the target, then
             // the prediction.
-            double[,] ols_Testing_Out = MyMatrix.Append_Two_Matrix_Xaxis(MyMatrix.Append_Two_Matrix_Xaxis(Xte_Original_Data, Tte), Yhat_Testing);
+            double[,] matrix_Testing_Out = MyMatrix.Append_Two_Matrix_Xaxis(MyMatrix.Append_Two_Matrix_Xaxis(Xte_Original_Data, Tte), Yhat_Testing);
 
 
             MyMatrix.WriteMatrixToCsvFile(MyMatrix.Append_Two_Matrix_Xaxis(MyMatrix.Append_Two_Matrix_Xaxis(Xtr_Original_Data, Ttr), Yhat_Training), saved_Folder_Path + "/TrainingOutcomes.csv");
 
-            MyMatrix.WriteMatrixToCsvFile(ols_Testing_Out, saved_Folder_Path + "/TestingOutcomes.csv");
+            MyMatrix.WriteMatrixToCsvFile(matrix_Testing_Out, saved_Folder_Path + "/TestingOutcomes.csv");
 
 
         }
@@ -185,22 +182,22 @@ namespace DFP_LSSVR_UBSP
             //And we can know the data steps more clear.
 
             string DataLoc = "";
-            double Rmse_Max = 0;
-            double Mape_Max = 0;
+            double Gama = 0;
+            double Sigma = 0;
 
             int numberOfRun = 20;
             int RunCase = 1;
             if (RunCase == 0)
             {
                 DataLoc = "E:/ResearchData/InterfaceYieldStress.csv";
-                Rmse_Max = 101.403;
-                Mape_Max = 2.384;
+                Gama = 101.403;
+                Sigma = 2.384;
             }
             if (RunCase == 1)
             {
                 DataLoc = "E:/ResearchData/PlasticViscosity.csv";
-                Rmse_Max = 92.612;
-                Mape_Max = 4.354;
+                Gama = 92.612;
+                Sigma = 4.354;
             }
 
             //Constructing a new dataset through Z-Score normalization
@@ -252,9 +249,6 @@ namespace DFP_LSSVR_UBSP
                 MyML.CreateRegTrainTestDataSetsVer2(DataLoc, DimX, Nd, ref Xtr, ref Ttr, ref Xte, ref Tte, ref vec_mean_OriginalRange, ref vec_std_OriginalRange, TestRate);
 
                 // Call function to Train LSSVR model
-                double Gama = Rmse_Max;
-                double Sigma = Mape_Max;
-
                 List<double[,]> LSSVR_Model = TrainLssvr_V2(Xtr, Ttr, Gama, Sigma);
 
 
@@ -531,19 +525,19 @@ namespace DFP_LSSVR_UBSP
             LSSVR_Model = TrainLssvr(Xtr, Ttr, Gama, Sigma);
 
             //Prediction 
-            double[,] matrix_YhatFuzzy_Training = PredictLssvr(LSSVR_Model, Xtr);
-            double[,] matrix_YhatFuzzy_Testing = PredictLssvr(LSSVR_Model, Xte);
+            double[,] matrix_Yhat_Training = PredictLssvr(LSSVR_Model, Xtr);
+            double[,] matrix_Yhat_Testing = PredictLssvr(LSSVR_Model, Xte);
 
 
             //Convert Results to Original Range
             Ttr = MyML.ConvertOutputToOriginalRange(vec_mean_OriginalRange, vec_std_OriginalRange, Ttr);
-            matrix_YhatFuzzy_Training = MyML.ConvertOutputToOriginalRange(vec_mean_OriginalRange, vec_std_OriginalRange, matrix_YhatFuzzy_Training);
+            matrix_Yhat_Training = MyML.ConvertOutputToOriginalRange(vec_mean_OriginalRange, vec_std_OriginalRange, matrix_Yhat_Training);
             Tte = MyML.ConvertOutputToOriginalRange(vec_mean_OriginalRange, vec_std_OriginalRange, Tte);
-            matrix_YhatFuzzy_Testing = MyML.ConvertOutputToOriginalRange(vec_mean_OriginalRange, vec_std_OriginalRange, matrix_YhatFuzzy_Testing);
+            matrix_Yhat_Testing = MyML.ConvertOutputToOriginalRange(vec_mean_OriginalRange, vec_std_OriginalRange, matrix_Yhat_Testing);
 
             //Save the predicted results
-            double[,] matrix_Tr_Out = MyMatrix.Append_Two_Matrix_Xaxis(Ttr, matrix_YhatFuzzy_Training);
-            double[,] matrix_Te_Out = MyMatrix.Append_Two_Matrix_Xaxis(Tte, matrix_YhatFuzzy_Testing);
+            double[,] matrix_Tr_Out = MyMatrix.Append_Two_Matrix_Xaxis(Ttr, matrix_Yhat_Training);
+            double[,] matrix_Te_Out = MyMatrix.Append_Two_Matrix_Xaxis(Tte, matrix_Yhat_Testing);
 
             // These fixed paths are overwritten on every run, so only the last run's predictions
             // remain after MultipleRun_ModelEva.
@@ -552,13 +546,13 @@ namespace DFP_LSSVR_UBSP
 
             // MAPE takes (observed, predicted) and R² takes (predicted, observed), as in the V2
             // evaluators, so both measure against the observed values.
-            double rmse_Training = MyML.ComputeRmse(Ttr, matrix_YhatFuzzy_Training);
-            double mape_Training = MyML.ComputeMape(Ttr, matrix_YhatFuzzy_Training);
-            double r2_Training = MyML.ComputeRSquare(matrix_YhatFuzzy_Training, Ttr);
+            double rmse_Training = MyML.ComputeRmse(Ttr, matrix_Yhat_Training);
+            double mape_Training = MyML.ComputeMape(Ttr, matrix_Yhat_Training);
+            double r2_Training = MyML.ComputeRSquare(matrix_Yhat_Training, Ttr);
 
-            double rmse_Testing = MyML.ComputeRmse(Tte, matrix_YhatFuzzy_Testing);
-            double mape_Testing = MyML.ComputeMape(Tte, matrix_YhatFuzzy_Testing);
-            double r2_Testing = MyML.ComputeRSquare(matrix_YhatFuzzy_Testing, Tte);
+            double rmse_Testing = MyML.ComputeRmse(Tte, matrix_Yhat_Testing);
+            double mape_Testing = MyML.ComputeMape(Tte, matrix_Yhat_Testing);
+            double r2_Testing = MyML.ComputeRSquare(matrix_Yhat_Testing, Tte);
 
 
             //Save Outcomes
