@@ -229,11 +229,11 @@ namespace DFP_LSSVR_UBSP
             int D = X.GetLength(1);
 
             double[,] Output = new double[N, 1];
-            double[,] W = ANR_Par_List[0];
-            double[,] G = ANR_Par_List[1];
+            double[,] G = ANR_Par_List[0];
+            double[,] W = ANR_Par_List[1];
 
 
-            int M = W.GetLength(0) - 1;
+            int M = G.GetLength(0) - 1;
 
             for (int n = 0; n < N; n++)
             {
@@ -250,13 +250,13 @@ namespace DFP_LSSVR_UBSP
                 G_Xtr_k[0, 0] = 1;
                 for (int j = 1; j < M + 1; j++)
                 {
-                    double[,] CurExtract_G = MyMatrix.ExtractMatrixRow(W, j);
+                    double[,] CurExtract_G = MyMatrix.ExtractMatrixRow(G, j);
                     G_Xtr_k[0, j] = MyMatrix.DotProduct2Matrix(CurExtract_G, Xtr_k_Bias);
                 }
 
                 double[,] G_Xtr_k_Sigmoid = MyANN.SigmoidFunctionMatrixV2(G_Xtr_k);
 
-                double Fx = MyMatrix.DotProduct2Matrix(G, G_Xtr_k_Sigmoid);
+                double Fx = MyMatrix.DotProduct2Matrix(W, G_Xtr_k_Sigmoid);
 
                 Output[n, 0] = Fx;
             }
@@ -827,7 +827,7 @@ namespace DFP_LSSVR_UBSP
             double[,] Xte1 = new double[Nd_te, Dx];
             double[,] Yte1 = new double[Nd_te, 1];
 
-            double[] Xyte_Scale_Check = new double[Dx + 1];
+            double[] Xyte_Std = new double[Dx + 1];
             double[] Xyte_Mean = new double[Dx + 1];
 
 
@@ -836,7 +836,7 @@ namespace DFP_LSSVR_UBSP
             // The full data file must hold at least Nd_tr + Nd_te samples.
             int TotalSample = Nd_tr + Nd_te;
             MyML.CreateRegTrainTestDataSets(AllDataLoc, Dx, TotalSample, ref Xtr1, ref Ytr1,
-                                            ref Xte1, ref Yte1, ref Xyte_Mean, ref Xyte_Scale_Check);
+                                            ref Xte1, ref Yte1, ref Xyte_Mean, ref Xyte_Std);
 
 
 
@@ -882,8 +882,8 @@ namespace DFP_LSSVR_UBSP
             Output_Train_Original_BestModel = BpAnnRegPredict_Batch(W_HL_Best, G_OL_Best, Xtr);
 
             //Convert to original scale
-            Yt1 = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Scale_Check, Yt1);
-            Output_Train_Original_BestModel = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Scale_Check, Output_Train_Original_BestModel);
+            Yt1 = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Std, Yt1);
+            Output_Train_Original_BestModel = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Std, Output_Train_Original_BestModel);
             MyML.DispRegTrainPerf(Yt1, Output_Train_Original_BestModel);
 
 
@@ -894,8 +894,8 @@ namespace DFP_LSSVR_UBSP
 
 
             //Convert to original scale
-            Yte = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Scale_Check, Yte);
-            Output_Test_Original = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Scale_Check, Output_Test_Original);
+            Yte = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Std, Yte);
+            Output_Test_Original = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Std, Output_Test_Original);
 
 
 
@@ -991,13 +991,13 @@ namespace DFP_LSSVR_UBSP
             double[,] Xte1 = new double[Nd_te, Dx];
             double[,] Yte1 = new double[Nd_te, 1];
 
-            double[] Xyte_Scale_Check = new double[Dx + 1];
+            double[] Xyte_Std = new double[Dx + 1];
             double[] Xyte_Mean = new double[Dx + 1];
 
             // This splits the data and scales it. The mean and scale arrays returned here are
             // needed later to undo the scaling.
             MyML.CreateRegTrainTestDataSets(DataLoc, Dx, Nd, ref Xtr1, ref Ytr1,
-                                            ref Xte1, ref Yte1, ref Xyte_Mean, ref Xyte_Scale_Check);
+                                            ref Xte1, ref Yte1, ref Xyte_Mean, ref Xyte_Std);
 
 
 
@@ -1018,8 +1018,8 @@ namespace DFP_LSSVR_UBSP
             Output_Train_Original = BpAnnRegPredict_Batch(W_HL_Best, G_OL_Best, Xtr1);
 
             //Convert to original scale
-            Ytr1 = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Scale_Check, Ytr1);
-            Output_Train_Original = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Scale_Check, Output_Train_Original);
+            Ytr1 = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Std, Ytr1);
+            Output_Train_Original = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Std, Output_Train_Original);
             MyML.DispRegTrainPerf(Ytr1, Output_Train_Original);
 
 
@@ -1029,8 +1029,8 @@ namespace DFP_LSSVR_UBSP
 
 
             //Convert to original scale
-            Yte1 = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Scale_Check, Yte1);
-            Output_Test_Original = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Scale_Check, Output_Test_Original);
+            Yte1 = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Std, Yte1);
+            Output_Test_Original = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Std, Output_Test_Original);
 
             MyML.DispRegTestPerf(Yte1, Output_Test_Original);
 
@@ -1133,7 +1133,7 @@ namespace DFP_LSSVR_UBSP
             // model.
             double Best_RMSEtr_With_Min_Index = 1e5; //keep track of the lowest RMSE so far based on index
             // Starts at 0, so a negative R2 is never recorded as best.
-            double Best_R2_Te_Max = 0; //keep track of the highest R2 so far
+            double Best_R2_Tr_Max = 0; //keep track of the highest R2 so far
 
             W_HL_Best = MyMatrix.GenerateRandMatrix(NR, NT + 1, RandGen);
             G_OL_Best = MyMatrix.GenerateRandMatrix(1, NR + 1, RandGen);
@@ -1145,14 +1145,14 @@ namespace DFP_LSSVR_UBSP
             double RandMin = -10.0;
             double RandMax = 10.0;
 
-            double VelocityThreshold = 0.8;
+            double MomentumRate = 0.8;
 
-            double[,] Y_Ot_temp_First_Loop = new double[NR, NT + 1];
-            double[,] Y_Oh_temp_First_Loop = new double[1, NR + 1];
+            double[,] Y_Ot_temp_Prev = new double[NR, NT + 1];
+            double[,] Y_Oh_temp_Prev = new double[1, NR + 1];
 
             // The momentum buffers start at zero.
-            Y_Ot_temp_First_Loop = MyMatrix.GenerateZerosMatrix(NR, NT + 1);
-            Y_Oh_temp_First_Loop = MyMatrix.GenerateZerosMatrix(1, NR + 1);
+            Y_Ot_temp_Prev = MyMatrix.GenerateZerosMatrix(NR, NT + 1);
+            Y_Oh_temp_Prev = MyMatrix.GenerateZerosMatrix(1, NR + 1);
 
 
 
@@ -1228,7 +1228,7 @@ namespace DFP_LSSVR_UBSP
                         Y_Oh_temp[0, j] = LR_OL * (E_vec[0, 0] * Xtr_k1[j, 0] +
                                           Lamda * G_OL[0, j]);   //regularlization
                                                                  //Adding momentum
-                        Y_Oh_temp[0, j] += VelocityThreshold * Y_Oh_temp_First_Loop[0, j];
+                        Y_Oh_temp[0, j] += MomentumRate * Y_Oh_temp_Prev[0, j];
                         G_OL[0, j] -= Y_Oh_temp[0, j];
 
                         //Keep weights within bounds
@@ -1239,7 +1239,7 @@ namespace DFP_LSSVR_UBSP
                             G_OL[0, j] = RandMin + RandGen.NextDouble() * ((RandMax - RandMin) / 100);
 
                         //Store G_OL temp outside,and then use for next loop
-                        Y_Oh_temp_First_Loop[0, j] = Y_Oh_temp[0, j];
+                        Y_Oh_temp_Prev[0, j] = Y_Oh_temp[0, j];
                     }
 
                     //****************************
@@ -1270,7 +1270,7 @@ namespace DFP_LSSVR_UBSP
                                                         + (Lamda * W_HL[j, j1]) //regularization
                                                    );
                                                       //Adding momentum
-                            Y_Ot_temp[j, j1] += VelocityThreshold * Y_Ot_temp_First_Loop[j, j1];
+                            Y_Ot_temp[j, j1] += MomentumRate * Y_Ot_temp_Prev[j, j1];
 
 
                             W_HL[j, j1] -= Y_Ot_temp[j, j1];   //negative gradient direction
@@ -1282,7 +1282,7 @@ namespace DFP_LSSVR_UBSP
                             if (W_HL[j, j1] < RandMin)
                                 W_HL[j, j1] = RandMin + RandGen.NextDouble() * ((RandMax - RandMin) / 100);
 
-                            Y_Ot_temp_First_Loop[j, j1] = Y_Ot_temp[j, j1];
+                            Y_Ot_temp_Prev[j, j1] = Y_Ot_temp[j, j1];
 
                         }
 
@@ -1334,11 +1334,11 @@ namespace DFP_LSSVR_UBSP
 
 
 
-                if (R2_tr > Best_R2_Te_Max)
+                if (R2_tr > Best_R2_Tr_Max)
                 {
 
 
-                    Best_R2_Te_Max = R2_tr;
+                    Best_R2_Tr_Max = R2_tr;
                 }
 
 
@@ -1350,7 +1350,7 @@ namespace DFP_LSSVR_UBSP
                 {
                     Console.WriteLine("ep = " + ep_it.ToString());
                     Console.WriteLine("RMSEtr_Best = " + Best_RMSEtr_With_Min_Index.ToString());
-                    Console.WriteLine("R2tr_Best = " + Best_R2_Te_Max.ToString());
+                    Console.WriteLine("R2tr_Best = " + Best_R2_Tr_Max.ToString());
                     Console.WriteLine("StagCount = " + Nintervals.ToString());
 
                 }
