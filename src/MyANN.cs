@@ -108,9 +108,8 @@ namespace DFP_LSSVR_UBSP
 
             for (int i = 0; i < No; i++)
             {
-                int Class_lvl = i;
                 double[,] Batch_feature_sub = new double[ClassBatchSize, Dx];
-                double[,] Feature_sub = List_Feature[Class_lvl];
+                double[,] Feature_sub = List_Feature[i];
                 for (int j = 0; j < ClassBatchSize; j++)
                 {
                     for (int k = 0; k < Dx; k++)
@@ -130,10 +129,8 @@ namespace DFP_LSSVR_UBSP
             double[,] Batch_label_temp = new double[1, 1];
             for (int i = 0; i < No; i++)
             {
-                int Class_lvl = i;
-
                 double[,] Batch_label_sub = new double[ClassBatchSize, 1];
-                double[,] Label_sub = List_Label[Class_lvl];
+                double[,] Label_sub = List_Label[i];
                 for (int j = 0; j < ClassBatchSize; j++)
                 {
                     Batch_label_sub[j, 0] = Label_sub[Rand_Idx_Ci[j], 0];
@@ -175,9 +172,8 @@ namespace DFP_LSSVR_UBSP
         }
         public static double[,] ComputeDelta(double[,] Ttr_d, double[,] Y_O)
         {
-            double [,] Delta = new double [1,1];
             int Ndata = Y_O.GetLength(0);
-            Delta = new double[Ndata,1];
+            double[,] Delta = new double[Ndata,1];
             for (int i = 0; i < Ndata; i++)
             {
                 double step = 0;

@@ -134,7 +134,7 @@ namespace DFP_LSSVR_UBSP
                     double[,] CurTBatch = CreateBatch_T_Reg(T, RandSubsetIdx, BS);
 
                     //Train ANR for current batch of samples
-                    for (int k = BS, ix = 0; ix < k; ix++)
+                    for (int ix = 0; ix < BS; ix++)
                     {
 
                         double[,] Xtr_k = MyMatrix.ExtractMatrixRow(CurXBatch, ix);
@@ -322,7 +322,7 @@ namespace DFP_LSSVR_UBSP
                     double[,] CurTBatch = CreateBatch_T_Reg(T, RandSubsetIdx, BS);
 
                     //Train ANR for current batch of samples
-                    for (int k = BS, ix = 0; ix < k; ix++)
+                    for (int ix = 0; ix < BS; ix++)
                     {
 
                         double[,] Xtr_k = MyMatrix.ExtractMatrixRow(CurXBatch, ix);
@@ -510,8 +510,7 @@ namespace DFP_LSSVR_UBSP
 
                         // All batch outputs are computed with the current W before any gradient is
                         // taken, so every sample's error in this batch uses the same weights.
-                        double Test = MyMatrix.DotProduct2Matrix(MyMatrix.ExtractMatrixRow(CurXBatch, ix), W);
-                        Curr_Output[ix, 0] = Test;
+                        Curr_Output[ix, 0] = MyMatrix.DotProduct2Matrix(MyMatrix.ExtractMatrixRow(CurXBatch, ix), W);
 
 
 
@@ -841,11 +840,10 @@ namespace DFP_LSSVR_UBSP
 
 
             //Step 3, create training and testing dataset from saved datasets
-            double[,] AllTrainingData_Reload = new double[Nd_tr, Dx + 1];
             double[,] AllTestingData_Reload = new double[Nd_te, Dx + 1];
 
             // Each saved file has Dx + 1 columns: the Dx inputs followed by the target.
-            double[,] Full_Train_TempData = MyMatrix.GetMatrixFromCsvFile(TrainDataLoc, Nd_tr, Dx + 1);
+            double[,] AllTrainingData_Reload = MyMatrix.GetMatrixFromCsvFile(TrainDataLoc, Nd_tr, Dx + 1);
             AllTestingData_Reload = MyMatrix.GetMatrixFromCsvFile(TestDataLoc, Nd_te, Dx + 1);
 
 
@@ -854,7 +852,7 @@ namespace DFP_LSSVR_UBSP
             double[,] Xte = new double[Nd_te, Dx];
             double[,] Yte = new double[Nd_te, 1];
 
-            MyML.CreateXtrYtrXteYte(Full_Train_TempData, AllTestingData_Reload, ref Xtr, ref Yt1, ref Xte, ref Yte);
+            MyML.CreateXtrYtrXteYte(AllTrainingData_Reload, AllTestingData_Reload, ref Xtr, ref Yt1, ref Xte, ref Yte);
 
 
             //Step 4, training BPNNR

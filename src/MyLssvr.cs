@@ -44,16 +44,13 @@ namespace DFP_LSSVR_UBSP
             matrix_rawData = MyMatrix.ReadCsvFile(DataLoc);
             double[,] matrix_dataset_zNorm = new double[1, 1];
             matrix_dataset_zNorm = MyMatrix.CopyMatrixValue(matrix_rawData);
-            int countOfNormLine = new int();
-            countOfNormLine = matrix_rawData.GetLength(1);
+            int countOfNormLine = matrix_rawData.GetLength(1);
             double[] vec_mean = new double[countOfNormLine];
             double[] vec_std = new double[countOfNormLine];
 
             MyML.ZScoreNormalizeData(matrix_rawData, ref matrix_dataset_zNorm, ref vec_mean, ref vec_std);
 
             //******************************************************
-            double[,] matrix_result = new double[8, 1];
-
             Console.WriteLine("Data Case = {0}", RunCase);
 
             //Read Dataset Size (Nd = # of Data Sample)
@@ -130,7 +127,7 @@ namespace DFP_LSSVR_UBSP
             // The output folder sits at the root of the drive given by DataLoc's first character.
             // This assumes a path of the form "X:/...".
             switchDriver = DataLoc[0];
-            string saved_Folder_Path = (switchDriver + ":/" + "Saved_Lssvr_ModelResult_RunCase_SingleRun" + Convert.ToString(RunCase));
+            string saved_Folder_Path = (switchDriver + ":/" + "Saved_Lssvr_ModelResult_RunCase_SingleRun" + RunCase);
 
             MyML.CreateFolder(saved_Folder_Path);
 
@@ -205,8 +202,7 @@ namespace DFP_LSSVR_UBSP
             matrix_rawData = MyMatrix.ReadCsvFile(DataLoc);
             double[,] matrix_dataset_zNorm = new double[1, 1];
             matrix_dataset_zNorm = MyMatrix.CopyMatrixValue(matrix_rawData);
-            int countOfNormLine = new int();
-            countOfNormLine = matrix_rawData.GetLength(1);
+            int countOfNormLine = matrix_rawData.GetLength(1);
             double[] vec_mean = new double[countOfNormLine];
             double[] vec_std = new double[countOfNormLine];
 
@@ -353,7 +349,7 @@ namespace DFP_LSSVR_UBSP
             char switchDriver;
 
             switchDriver = DataLoc[0];
-            string saved_Folder_Path = (switchDriver + ":/" + "Saved_Lssvr_ModelResult_RunCase" + Convert.ToString(RunCase));
+            string saved_Folder_Path = (switchDriver + ":/" + "Saved_Lssvr_ModelResult_RunCase" + RunCase);
 
             MyML.CreateFolder(saved_Folder_Path);
 
@@ -397,10 +393,8 @@ namespace DFP_LSSVR_UBSP
                 Console.WriteLine("Current run = {0}/{1}.", record + 1, RunNumber);
 
                 double[,] matrix_singleResult = new double[6, 1];
-                /// <summary>
-                /// The result order is RMSE, MAPE and R² for training, then the same for testing.
-                /// It must match matrix_modelResult in SingleRun_ModelEva.
-                /// </summary>
+                // The result order is RMSE, MAPE and R² for training, then the same for testing.
+                // It must match matrix_modelResult in SingleRun_ModelEva.
                 matrix_singleResult = SingleRun_ModelEva(DataLoc, Nd, DimX, Gama, Sigma, TestRate);
                 RMSE_Tr_Records[record] = matrix_singleResult[0, 0];
                 MAPE_Tr_Records[record] = matrix_singleResult[1, 0];
@@ -921,8 +915,7 @@ namespace DFP_LSSVR_UBSP
             matrix_rawData = MyMatrix.ReadCsvFile(DataLoc);
             double[,] matrix_dataset_zNorm = new double[1, 1];
             matrix_dataset_zNorm = MyMatrix.CopyMatrixValue(matrix_rawData);
-            int countOfNormLine = new int();
-            countOfNormLine = matrix_rawData.GetLength(1);
+            int countOfNormLine = matrix_rawData.GetLength(1);
             double[] vec_mean = new double[countOfNormLine];
             double[] vec_std = new double[countOfNormLine];
 
@@ -980,8 +973,7 @@ namespace DFP_LSSVR_UBSP
             matrix_rawData = MyMatrix.ReadCsvFile(DataLoc);
             double[,] matrix_dataset_zNorm = new double[1, 1];
             matrix_dataset_zNorm = MyMatrix.CopyMatrixValue(matrix_rawData);
-            int countOfNormLine = new int();
-            countOfNormLine = matrix_rawData.GetLength(1);
+            int countOfNormLine = matrix_rawData.GetLength(1);
             double[] vec_mean = new double[countOfNormLine];
             double[] vec_std = new double[countOfNormLine];
 

@@ -19,7 +19,6 @@ namespace DFP_LSSVR_UBSP
                                                    int FoldNum)
         {
             
-            double[,] MatrixDim = MyMatrix.GetMatrixSize(RawData);
             int nRow = RawData.GetLength(0);
             int nCol = RawData.GetLength(1);
             int Dx = nCol - 1;
@@ -29,17 +28,14 @@ namespace DFP_LSSVR_UBSP
 
             //Step1: Normalized X and Y
             MyML.ZScoreNormalizeData(RawData, ref NormalizedData, ref MeanData, ref StdData);
-            double[,] MatrixDimN = MyMatrix.GetMatrixSize(NormalizedData);
 
             //Step2: Seperate X and Y
             double[,] N_Y = MyMatrix.ExtractMatrixColumn(NormalizedData, (nCol - 1));
-            double[,] MatrixDimy = MyMatrix.GetMatrixSize(N_Y);
 
 
             //Step3: Extract X columns
             int[] ColOrderListn = MyMatrix.OrderList(nCol - 1);
             double[,] N_X = MyMatrix.ExtractMultipleColumns(NormalizedData, ColOrderListn);
-            double[,] MatrixDimx = MyMatrix.GetMatrixSize(N_X);
            
 
 
@@ -72,8 +68,6 @@ namespace DFP_LSSVR_UBSP
                 double[,] X_FoldM = MyMatrix.ConvertListToMatrix(X_Fold);
                 double[,] Y_FoldM = MyMatrix.ConvertListToMatrix(Y_Fold);
 
-                double[,] DimY = MyMatrix.GetMatrixSize(Y_FoldM);
-                double[,] DimX = MyMatrix.GetMatrixSize(X_FoldM);
                 X_RawC.Add(X_FoldM);
                 Y_RawC.Add(Y_FoldM);
             }
@@ -157,7 +151,6 @@ namespace DFP_LSSVR_UBSP
 
             //Step3: After got training data for each class, we will get the number of training data sample
             int nCl = Y_ForClass.Count;
-            int nDataY = NormalizedData_X.GetLength(0);
             int Dx = NormalizedData_X.GetLength(1);
             int[] NdataC = new int[nCl];
 
@@ -171,8 +164,6 @@ namespace DFP_LSSVR_UBSP
             int Nfold = FoldNumber;
 
             List<int[]> IdxC = new List<int[]>();
-            List<double[,]> X_Fold_PerClass = new List<double[,]>();
-            List<double[,]> Y_Fold_PerClass = new List<double[,]>();
             // One order per class for all folds, so the folds partition each class's rows.
             for (int ci = 0; ci < nCl; ci++)
             {
@@ -239,8 +230,8 @@ namespace DFP_LSSVR_UBSP
 
                 // The fold matrices are also written as CSV files to fixed paths. Existing files
                 // with these names are overwritten by WriteMatrixToCsvFile if it replaces files.
-                MyMatrix.WriteMatrixToCsvFile(X_Te_Fold, "E:/Xte" + Convert.ToString(i) + ".csv");
-                MyMatrix.WriteMatrixToCsvFile(Y_Te_Fold, "E:/Tte" + Convert.ToString(i) + ".csv");
+                MyMatrix.WriteMatrixToCsvFile(X_Te_Fold, "E:/Xte" + i + ".csv");
+                MyMatrix.WriteMatrixToCsvFile(Y_Te_Fold, "E:/Tte" + i + ".csv");
 
                 //Dataset for train
                 double[,] X_Tr_Fold = new double[1, Dx];
@@ -267,8 +258,8 @@ namespace DFP_LSSVR_UBSP
                 double[,] X_Tr_Fold_Get = MyMatrix.RemoveFirstRow(X_Tr_Fold);
                 double[,] Y_Tr_Fold_Get = MyMatrix.RemoveFirstRow(Y_Tr_Fold);
 
-                MyMatrix.WriteMatrixToCsvFile(X_Tr_Fold_Get, "E:/Xtr" + Convert.ToString(i) + ".csv");
-                MyMatrix.WriteMatrixToCsvFile(Y_Tr_Fold_Get, "E:/Ttr" + Convert.ToString(i) + ".csv");
+                MyMatrix.WriteMatrixToCsvFile(X_Tr_Fold_Get, "E:/Xtr" + i + ".csv");
+                MyMatrix.WriteMatrixToCsvFile(Y_Tr_Fold_Get, "E:/Ttr" + i + ".csv");
 
                 Xtr_Folds.Add(X_Tr_Fold_Get);
                 Ttr_Folds.Add(Y_Tr_Fold_Get);
@@ -963,7 +954,7 @@ namespace DFP_LSSVR_UBSP
                     CountTP++;
                 }
             }
-            return Convert.ToDouble(CountTP);
+            return CountTP;
         }
 
         public static double ComputeFP(double[,] Ca, double[,] Cp, double NegLabel, double PosLabel)
@@ -976,7 +967,7 @@ namespace DFP_LSSVR_UBSP
                     CountFP++;
                 }
             }
-            return Convert.ToDouble(CountFP);
+            return CountFP;
         }
 
         public static double ComputeTN(double[,] Ca, double[,] Cp, double NegLabel)
@@ -989,7 +980,7 @@ namespace DFP_LSSVR_UBSP
                     CountTN++;
                 }
             }
-            return Convert.ToDouble(CountTN);
+            return CountTN;
         }
 
         public static double ComputeFN(double[,] Ca, double[,] Cp, double NegLabel, double PosLabel)
@@ -1002,7 +993,7 @@ namespace DFP_LSSVR_UBSP
                     CountFN++;
                 }
             }
-            return Convert.ToDouble(CountFN);
+            return CountFN;
         }
 
         public static double ComputeCAR(double[,] Ca, double[,] Cp)
@@ -1016,7 +1007,7 @@ namespace DFP_LSSVR_UBSP
                 }
             }
             // The result is a percentage. An empty input gives 0/0, which is NaN.
-            return (Convert.ToDouble(CountCAR) * 100.0 / Ca.GetLength(0));
+            return (CountCAR * 100.0 / Ca.GetLength(0));
 
         }
         //For Regression 

@@ -42,7 +42,7 @@ namespace DFP_LSSVR_UBSP
             //alpha parameter used for the inertial weight (inventted by Shi and Eberhart) 
             //used to balance the global exploration ability and local exploitation ability
             //if alpha is large, then global exploration will play a key role; otherwise, local exploitation will play a key role
-            double Aph_max = 1.0f, Aph_min = 0.1;
+            double Aph_max = 1.0, Aph_min = 0.1;
             double alpha;
 
             //random generate candidate solutions
