@@ -848,11 +848,11 @@ namespace DFP_LSSVR_UBSP
 
 
             double[,] Xtr = new double[Nd_tr, Dx];
-            double[,] Yt1 = new double[Nd_tr, 1];
+            double[,] Ytr = new double[Nd_tr, 1];
             double[,] Xte = new double[Nd_te, Dx];
             double[,] Yte = new double[Nd_te, 1];
 
-            MyML.CreateXtrYtrXteYte(AllTrainingData_Reload, AllTestingData_Reload, ref Xtr, ref Yt1, ref Xte, ref Yte);
+            MyML.CreateXtrYtrXteYte(AllTrainingData_Reload, AllTestingData_Reload, ref Xtr, ref Ytr, ref Xte, ref Yte);
 
 
             //Step 4, training BPNNR
@@ -863,7 +863,7 @@ namespace DFP_LSSVR_UBSP
 
             // The best weights found are returned through W_HL_Best and G_OL_Best, and the zero
             // matrices set above are replaced.
-            BpAnnRegTrain_Online(Xtr, Yt1, NR, MaxEpoch, LR_OL, LR_HL, ref W_HL_Best, ref G_OL_Best,
+            BpAnnRegTrain_Online(Xtr, Ytr, NR, MaxEpoch, LR_OL, LR_HL, ref W_HL_Best, ref G_OL_Best,
                                 Lamda, AdaptiveLR, ref Track_Rmse_Tr_Best);    //function
 
 
@@ -880,9 +880,9 @@ namespace DFP_LSSVR_UBSP
             Output_Train_Original_BestModel = BpAnnRegPredict_Batch(W_HL_Best, G_OL_Best, Xtr);
 
             //Convert to original scale
-            Yt1 = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Std, Yt1);
+            Ytr = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Std, Ytr);
             Output_Train_Original_BestModel = MyML.ConvertOutputToOriginalRange(Xyte_Mean, Xyte_Std, Output_Train_Original_BestModel);
-            MyML.DispRegTrainPerf(Yt1, Output_Train_Original_BestModel);
+            MyML.DispRegTrainPerf(Ytr, Output_Train_Original_BestModel);
 
 
 
@@ -907,7 +907,7 @@ namespace DFP_LSSVR_UBSP
             // scale.
             for (int i = 0; i < Nd_tr; i++)
             {
-                YtrYtrpMatrix[i, 0] = Yt1[i, 0];
+                YtrYtrpMatrix[i, 0] = Ytr[i, 0];
                 YtrYtrpMatrix[i, 1] = Output_Train_Original_BestModel[i, 0];
             }
 
@@ -924,9 +924,9 @@ namespace DFP_LSSVR_UBSP
             //Save Performance
 
 
-            double RMSEtr = MyML.ComputeRmse(Yt1, Output_Train_Original_BestModel);
-            double MAPEtr = MyML.ComputeMape(Yt1, Output_Train_Original_BestModel);
-            double R2tr = MyML.ComputeRSquare(Output_Train_Original_BestModel, Yt1);
+            double RMSEtr = MyML.ComputeRmse(Ytr, Output_Train_Original_BestModel);
+            double MAPEtr = MyML.ComputeMape(Ytr, Output_Train_Original_BestModel);
+            double R2tr = MyML.ComputeRSquare(Output_Train_Original_BestModel, Ytr);
 
 
             double RMSEte = MyML.ComputeRmse(Yte, Output_Test_Original);

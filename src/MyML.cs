@@ -875,13 +875,13 @@ namespace DFP_LSSVR_UBSP
                         }
                         yp_i = LinearPerceptronPredict(W, X_i);
                         Yp[i, 0] = yp_i;
-                        double NumExract = Ytr[i, 0] - yp_i;
+                        double Error_i = Ytr[i, 0] - yp_i;
                         for (int j = 0; j < (Dx + 1); j++)
                         {
                             // After the first sample, WPrev and WUpdate refer to the same array.
                             // Each element is read before it is overwritten, so the momentum term
                             // still uses the previous step's value for that weight.
-                            WUpdate[0, j] = LearningRate * NumExract * X_i[0, j] + WPrev[0, j] * PrevWRate;
+                            WUpdate[0, j] = LearningRate * Error_i * X_i[0, j] + WPrev[0, j] * PrevWRate;
                             W[0, j] = W[0, j] + WUpdate[0, j];
                         }
                         WPrev = WUpdate;
